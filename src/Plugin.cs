@@ -10,8 +10,8 @@ using UnityEngine;
 namespace NoVehicleAutoStore
 {
     [BepInPlugin(Guid, Name, Version)]
-    [BepInDependency("ArgusMagnus.ServersideQoL", BepInDependency.DependencyFlags.HardDependency)]
-    [BepInDependency("ArgusMagnus.ServersideQoL.AutoStore", BepInDependency.DependencyFlags.HardDependency)]
+    [BepInDependency(ServersideQoLGuid, BepInDependency.DependencyFlags.HardDependency)]
+    [BepInDependency(AutoStoreGuid, BepInDependency.DependencyFlags.HardDependency)]
     public sealed class Plugin : BaseUnityPlugin
     {
         public const string Guid = "elralix.NoVehicleAutoStore";
