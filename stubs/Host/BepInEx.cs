@@ -59,15 +59,15 @@ namespace BepInEx.Configuration
 
     public sealed class ConfigFile
     {
-        private readonly string _path;
+        private readonly string[] _lines;
 
-        public ConfigFile(string path) { _path = path; }
+        public ConfigFile(string path) { _lines = File.Exists(path) ? File.ReadAllLines(path) : new string[0]; }
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
             var entry = new ConfigEntry<T> { Value = defaultValue };
             string current = null;
-            foreach (string line in File.Exists(_path) ? File.ReadAllLines(_path) : new string[0])
+            foreach (string line in _lines)
             {
                 if (line.StartsWith("[")) current = line.Trim('[', ']', ' ');
                 else if (current == section && line.Split('=') is [var name, var value] && name.Trim() == key)
